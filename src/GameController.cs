@@ -88,7 +88,6 @@ public class GameController : MonoBehaviour
         if (gameMode == GameMode.Zombie)
         {
             gameState = GameState.Waiting;
-            StartCoroutine(ISpawnZombies());
 
             // This gives 0 to 3, so the player starts as a zombie one time in four.
             var value = Random.Range(0, 4);
@@ -106,6 +105,8 @@ public class GameController : MonoBehaviour
                 players.Add(player);
                 Notification.Show("You're a player! Try to survive", Color.red);
             }
+
+            StartCoroutine(ISpawnZombies());
         }
 
         CameraFolow.cameraFolow.player = player;

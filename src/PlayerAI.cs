@@ -166,16 +166,14 @@ public class PlayerAI : MonoBehaviour
         {
             movePos = ZoneController.instance.zoneDebug.transform.position;
             vector = (movePos - transform.position).normalized;
-            // This passes the position, not the direction, so the angle is measured from the world
-            // origin rather than from the bot.
-            num = CalcRotDir(movePos);
+            num = CalcRotDir(vector);
             rb.velocity = vector * speed * 1.4f;
             rb.rotation = num;
         }
         else if (superMove)
         {
             vector = (movePos - transform.position).normalized;
-            num = CalcRotDir(movePos);
+            num = CalcRotDir(vector);
             rb.velocity = vector * speed * 1.4f;
             rb.rotation = num;
             superMoveTimer += Time.deltaTime;

@@ -53,7 +53,7 @@ public class QuestItem : MonoBehaviour
         UpdateUI();
     }
 
-    private void Revoke()
+    public void Revoke()
     {
         PlayerPrefs.SetInt(questID, 0);
         PlayerPrefs.SetInt(questID + "_collect", 0);
@@ -83,7 +83,7 @@ public class QuestController : MonoBehaviour
 
     public void UpdateUI()
     {
-        
+        questsItems.ForEach(item => item.UpdateUI());
 
     }
 
@@ -94,13 +94,13 @@ public class QuestController : MonoBehaviour
 
         TimeSpan difference = date - lastDate;
 
-        if ((date - lastDate).Days > 1)
+        if ((date - lastDate).Days >= 1)
         {
             PlayerPrefs.SetString("LastQuestsDate", date.ToString());
 
             for (int i = 0; i < questsItems.Count; i++)
             {
-                questsItems[i].UpdateUI();
+                questsItems[i].Revoke();
             }
         }
 

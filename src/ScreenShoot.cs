@@ -1,5 +1,4 @@
 using System.IO;
-using SimpleFileBrowser;
 using UnityEngine;
 
 public class ScreenShoot : MonoBehaviour

@@ -83,6 +83,7 @@ public class Weapon : MonoBehaviour
 
     public virtual void DropWeapon()
     {
+        playerParams.GetComponent<PlayerIvent>().DestroyCurrentObject();
     }
 
     public void SetAmmo(int ammo, bool isAdd)

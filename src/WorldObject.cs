@@ -62,12 +62,6 @@ public class WorldObject : MonoBehaviour
 
             if (damageParticles != null)
                 Instantiate(damageParticles, transform.position, Quaternion.identity);
-
-            if (health <= 0)
-            {
-                health = 0;
-                ObjectDestroyed();
-            }
         }
         else
         {

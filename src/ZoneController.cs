@@ -79,9 +79,9 @@ public class ZoneController : MonoBehaviour
 
     public Vector3 RandomPosInZone()
     {
-        // The radius is 50 times the target size, measured from the world origin.
+        // The radius is 50 times the target size, measured from the zone's centre.
         var randomCirclePosX = Random.insideUnitCircle;
 
-        return new Vector3(randomCirclePosX.x, randomCirclePosX.y, 0) * (50f * newZoneSize.x);
+        return newZonePos + new Vector3(randomCirclePosX.x, randomCirclePosX.y, 0) * (50f * newZoneSize.x);
     }
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class Loot
+{
+    public GameObject lootObject;
+    public int chance;
+}

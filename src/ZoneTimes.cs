@@ -1,0 +1,6 @@
+[System.Serializable]
+public class ZoneTimes
+{
+    public float moveZonetime;
+    public float zoneSpeed;
+}
