@@ -290,6 +290,14 @@ public static class Scenes
             Add<HouseObject>(house, "roof", Drawn("Roof", house).GetComponent<SpriteRenderer>());
             Add<ShowHelp>(house, "rootObject", house, "fObject", Inactive(Obj("Hint0", house)), "tObject", Inactive(Obj("Hint90", house)),
                 "foObject", Inactive(Obj("Hint180", house)), "ttObject", Inactive(Obj("Hint270", house)));
+            foreach (var hint in house.GetComponentsInChildren<Transform>(true))
+            {
+                // The hints stay upright however the building is turned.
+                if (hint.gameObject.name.StartsWith("Hint"))
+                {
+                    hint.gameObject.AddComponent<DisableRotation>();
+                }
+            }
             buildings[i] = house;
         }
         Add<WorldGen>(Obj("WorldGen"), "grass", Inactive(Drawn("Grass")), "sand", Inactive(Drawn("Sand")),
