@@ -51,8 +51,6 @@ public class CaseController : MonoBehaviour
             {
                 PlayerPrefs.SetString("LastCaseDate", currentTime.ToString());
 
-                UpdateUI();
-
                 availableCases++;
 
                 if (availableCases > 1)
@@ -61,6 +59,8 @@ public class CaseController : MonoBehaviour
                 }
 
                 PlayerPrefs.SetInt("Cases", availableCases);
+
+                UpdateUI();
             }
 
             this.nextBonusTimerInRoulete.SetActive(true);
