@@ -7,11 +7,11 @@ public class Hand : Weapon
 
     /// <summary>
     /// Hits the closest other living character in reach of shootPos, or else the closest world
-    /// object; Weapon.Update re-arms it after shootSpeed.
+    /// object; Weapon.Update re-arms it after shootSpeed. Nobody is hurt before the match starts.
     /// </summary>
     public override void Shoot()
     {
-        if (!allowShoot)
+        if (!allowShoot || GameController.instance.gameState != GameController.GameState.InGame)
         {
             return;
         }

@@ -15,9 +15,6 @@ public class MendTests
     {
         Scene.Load("ZombieGame");
         var game = GameController.instance;
-        // The bots' hands are made harmless so that no one dies while the lists fill.
-        game.aiPlayer.GetComponentsInChildren<Hand>(true)[0].damage = 0;
-        game.aiZombie.GetComponentsInChildren<Hand>(true)[0].damage = 0;
         var seed = 0;
         do
         {
