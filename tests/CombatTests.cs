@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -65,7 +64,7 @@ public class CombatTests
         killer.GetComponentInChildren<Hand>().Shoot();
         Assert.True(human.isDead);
         Assert.DoesNotContain(game.player, game.players);
-        Assert.Equal("1", Text("EndKills"));
+        Assert.Equal("1", Scene.Text("EndKills"));
         Assert.Equal(1, killer.GetComponent<PlayerParams>().kills);
     }
 
@@ -139,14 +138,14 @@ public class CombatTests
         human.health = 40;
         game.UseMedkit();
         Assert.Equal(1, movement.speed);
-        Assert.Equal("MedKit 5", Text("Using"));
+        Assert.Equal("MedKit 5", Scene.Text("Using"));
         Engine.Run(4.9f);
         Assert.Equal(40, human.health);
         Engine.Run(0.2f);
         Assert.Equal(90, human.health);
         Assert.Equal(1, ivent.healthKit);
         Assert.Equal(2, movement.speed);
-        Assert.Equal("", Text("Using"));
+        Assert.Equal("", Scene.Text("Using"));
 
         game.UseMedkit();
         Engine.Run(5.1f);
@@ -163,11 +162,11 @@ public class CombatTests
         var ivent = game.player.GetComponent<PlayerIvent>();
         human.health = 70;
         game.UseMedkit();
-        Assert.Equal("", Text("Using"));
+        Assert.Equal("", Scene.Text("Using"));
         ivent.healthKit = 1;
         human.health = 100;
         game.UseMedkit();
-        Assert.Equal("", Text("Using"));
+        Assert.Equal("", Scene.Text("Using"));
         Assert.Equal(2, game.player.GetComponent<PlayerMovement>().speed);
     }
 
@@ -237,9 +236,9 @@ public class CombatTests
         Give(game.player, Type.Sniper, 7);
         GameUI.instance.UpdateUI();
         Assert.Equal(new[] { game.players.Count + "", "70", "3", "2", "7" },
-            new[] { "PlayersText", "HealthText", "KillsText", "MedkitsText", "AmmoText" }.Select(Text));
-        Assert.Equal("0:28", Text("GameTime"));
-        Assert.Equal("Zone come after 30 seconds", Text("Notification"));
+            new[] { "PlayersText", "HealthText", "KillsText", "MedkitsText", "AmmoText" }.Select(Scene.Text));
+        Assert.Equal("0:28", Scene.Text("GameTime"));
+        Assert.Equal("Zone come after 30 seconds", Scene.Text("Notification"));
         Assert.Contains("20.0 ms (50 fps)", GUI.labels);
     }
 
@@ -288,10 +287,5 @@ public class CombatTests
     {
         game.aimingJoy.delta = new Vector2(1, 0);
         game.aimingJoy.used = used;
-    }
-
-    private static string Text(string name)
-    {
-        return Object.FindObjectsOfType<Text>().First(t => t.gameObject.name == name).text;
     }
 }

@@ -1,9 +1,7 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 using State = GameController.GameState;
 
 public class MatchTests
@@ -51,7 +49,7 @@ public class MatchTests
         Params(game.players[1]).Damage(100, h);
         Engine.Step();
         Assert.Equal(State.GameEnd, game.gameState);
-        Assert.Equal("107", Label("EndCoins"));
+        Assert.Equal("107", Scene.Text("EndCoins"));
         Assert.Equal(1, PlayerPrefs.GetInt("Quest2"));
     }
 
@@ -87,8 +85,8 @@ public class MatchTests
         game.endGameTimer = 59.9f;
         Engine.Run(0.12f);
         Assert.Equal(State.GameEnd, game.gameState);
-        Assert.Contains("Players Win!", Label("EndMessage"));
-        Assert.Equal("<Size=50>27</Size> <Color=#4f4f4f>/30</Color>", Label("EndRank"));
+        Assert.Contains("Players Win!", Scene.Text("EndMessage"));
+        Assert.Equal("<Size=50>27</Size> <Color=#4f4f4f>/30</Color>", Scene.Text("EndRank"));
     }
 
     // Zombie mode's other ends; only survivors killed by a zombie rise; a death counts once.
@@ -99,7 +97,7 @@ public class MatchTests
         Params(game.players[0]).Damage(100, Params(game.player));
         Assert.Equal(2, game.zombies.Count);
         Engine.Step();
-        Assert.Contains("Zombie Win!", Label("EndMessage"));
+        Assert.Contains("Zombie Win!", Scene.Text("EndMessage"));
 
         game = ZombieMatch(false);
         var human = Params(game.player);
@@ -115,7 +113,7 @@ public class MatchTests
         Assert.Equal(State.InGame, game.gameState);
         game.currentZone = 3;
         Engine.Step();
-        Assert.Contains("Players Win!", Label("EndMessage"));
+        Assert.Contains("Players Win!", Scene.Text("EndMessage"));
         Assert.Equal(1, PlayerPrefs.GetInt("Quest2"));
 
         game = ZombieMatch(false);
@@ -124,7 +122,7 @@ public class MatchTests
         zombie.Damage(100, Params(game.zombiePlayer));
         Assert.Empty(game.zombies);
         Params(game.player).Damage(100, null);
-        Assert.Contains("kill you, loser!", Label("EndMessage"));
+        Assert.Contains("kill you, loser!", Scene.Text("EndMessage"));
     }
 
     // The zone waits its zoneTimes entry, shrinks and moves; bots outside the next zone head in; outside hurts.
@@ -299,21 +297,9 @@ public class MatchTests
         return go.GetComponent<PlayerParams>();
     }
 
-    private static string Label(string name)
-    {
-        return Object.FindObjectsOfType<Text>().First(t => t.gameObject.name == name).text;
-    }
-
     private static GameController ZombieMatch(bool zombieHuman, bool started = true)
     {
-        Scene.Load("ZombieGame");
-        var seed = 0;
-        do
-        {
-            Random.seed = ++seed;
-        }
-        while ((Random.Range(0, 4) == 3) != zombieHuman);
-        Random.seed = seed;
+        Scene.LoadZombieGame(zombieHuman);
         var game = GameController.instance;
         if (started)
         {

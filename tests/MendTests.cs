@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
-using Random = UnityEngine.Random;
 
 /// <summary>
 /// The five slips mended under one issue, each through the path a match or the menu takes.
@@ -13,15 +12,8 @@ public class MendTests
     [Fact]
     public void ZombieHuman_Gets30SurvivorsAnd70Zombies()
     {
-        Scene.Load("ZombieGame");
+        Scene.LoadZombieGame(true);
         var game = GameController.instance;
-        var seed = 0;
-        do
-        {
-            Random.seed = ++seed;
-        }
-        while (Random.Range(0, 4) != 3);
-        Random.seed = seed;
         Engine.Run(10.1f);
         Assert.True(game.isZombie);
         Assert.Equal(30, game.players.Count);

@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // The engine stand-in holds one global scene, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +20,25 @@ public static class Scene
         PlayerPrefs.DeleteAll();
         Scenes.Register();
         SceneManager.LoadScene(name);
+    }
+
+    /// <summary>"ZombieGame", with Random seeded so that the human's one-in-four draw makes it a zombie or not.</summary>
+    public static void LoadZombieGame(bool zombieHuman)
+    {
+        Load("ZombieGame");
+        var seed = 0;
+        do
+        {
+            UnityEngine.Random.seed = ++seed;
+        }
+        while ((UnityEngine.Random.Range(0, 4) == 3) != zombieHuman);
+        UnityEngine.Random.seed = seed;
+    }
+
+    /// <summary>The text of the UI Text object of that name.</summary>
+    public static string Text(string name)
+    {
+        return Object.FindObjectsOfType<UnityEngine.UI.Text>().First(t => t.gameObject.name == name).text;
     }
 
     /// <summary>"Game" through its countdown: the island made, 98 bots spawned, InGame.</summary>
