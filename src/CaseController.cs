@@ -40,6 +40,7 @@ public class CaseController : MonoBehaviour
 
         // Re-read every frame so cases spent or granted elsewhere show up here.
         availableCases = PlayerPrefs.GetInt("Cases");
+        UpdateUI();
 
         if (availableCases < 1)
         {

@@ -88,7 +88,7 @@ public class MenuTests
         Assert.Equal(0, Pref("Quest3"));
     }
 
-    /// <summary>Countdown; a held case lights a button; OpenCase spins, CloseCase returns.</summary>
+    /// <summary>Countdown; a held case lights a button; OpenCase spins and greys it, CloseCase returns.</summary>
     [Fact]
     public void Cases_CountdownButtonsOpenAndClose()
     {
@@ -109,6 +109,8 @@ public class MenuTests
         cases.OpenCase();
         Assert.Equal("Item1", roulete.GetComponent<Animator>().currentState);
         Assert.Equal(0, Pref("Cases"));
+        Engine.Step();
+        Assert.False(buttons[0].GetComponent<Button>().interactable);
         var panels = new[] { roulete.GetComponent<CanvasGroup>(), Scene.Get<FadeGroup>(cases, "casesPanel").GetComponent<CanvasGroup>() };
         panels[0].alpha = 1;
         panels[1].alpha = 0;
