@@ -10,7 +10,7 @@ using UnityEngine.UI;
 
 public static class Commands
 {
-    const string Usage = "usage: wait S | hold W|A|S|D S | press KEY | move X Y | aim X Y | click TYPE.METHOD [ARG] | load SCENE | show";
+    const string Usage = "usage: wait S | hold W|A|S|D S | press KEY | move X Y | aim X Y | click NAME | click TYPE.METHOD [ARG] | load SCENE | show | look";
 
     static Dictionary<Text, string> shown = new Dictionary<Text, string>();
 
@@ -56,8 +56,18 @@ public static class Commands
             case "aim" when n == 3:
                 Stick(true, args);
                 return true;
+            case "click" when n == 2 && !args[1].Contains('.'):
+                Press(args[1]);
+                Engine.Step();
+                return true;
             case "click" when n <= 3 && args[1].Contains('.'):
-                return Click(args[1], n > 2 ? args[2] : null);
+                if (!Click(args[1], n > 2 ? args[2] : null))
+                {
+                    return false;
+                }
+                // The frame after the touch, so that a button that loads a scene shows that scene.
+                Engine.Step();
+                return true;
             case "load" when n == 2:
                 SceneManager.LoadScene(args[1]);
                 // The scene's first frame, the screen the player sees.
@@ -65,6 +75,9 @@ public static class Commands
                 return true;
             case "show" when n == 1:
                 Show();
+                return true;
+            case "look" when n == 1:
+                Look();
                 return true;
         }
         return false;
@@ -100,7 +113,8 @@ public static class Commands
         var dot = target.LastIndexOf('.');
         var type = typeof(GameController).Assembly.GetType(target.Substring(0, dot));
         var method = type?.GetMethods().FirstOrDefault(m => m.Name == target.Substring(dot + 1)
-            && m.GetParameters().Length >= (arg == null ? 0 : 1));
+            && m.GetParameters().Length >= (arg == null ? 0 : 1)
+            && m.GetParameters().Skip(arg == null ? 0 : 1).All(p => p.HasDefaultValue));
         if (method == null)
         {
             return false;
@@ -121,6 +135,90 @@ public static class Commands
         }
         method.Invoke(obj, values);
         return true;
+    }
+
+    // A touch on the button of that name: it acts only while the object is active and the button interactable.
+    static void Press(string name)
+    {
+        var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.gameObject.name == name);
+        if (button == null || !button.interactable)
+        {
+            Console.WriteLine(name + " can't be pressed");
+            return;
+        }
+        button.onClick.Invoke();
+    }
+
+    static string Pos(Vector3 p)
+    {
+        return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", p.x, p.y);
+    }
+
+    static string Num(float f)
+    {
+        return f.ToString("0.0", CultureInfo.InvariantCulture);
+    }
+
+    // What the camera sees: the human, the zones, then what is drawn or touched within 8 units, nearest first.
+    static void Look()
+    {
+        var game = GameController.instance;
+        var camera = Camera.main;
+        if (game == null || camera == null)
+        {
+            Console.WriteLine("nothing to look at in this scene");
+            return;
+        }
+        var eye = camera.transform.position;
+        Console.WriteLine("camera: " + Pos(eye));
+        var human = game.player;
+        var weapon = human.GetComponent<PlayerWeapons>().selectedWeapon;
+        Console.WriteLine("human: " + Pos(human.transform.position) + " facing " + Num(human.GetComponent<Rigidbody2D>().rotation)
+            + " health " + human.GetComponent<PlayerParams>().health + " skin " + human.GetComponent<PlayerSkin>().id
+            + " weapon " + weapon.objectType + " ammo " + weapon.ammo);
+        var zones = ZoneController.instance;
+        foreach (var (label, zone) in new[] { ("zone", zones.zoneMask), ("next zone", zones.zoneDebug) })
+        {
+            Console.WriteLine(label + ": " + Pos(zone.transform.position) + " radius "
+                + Num(zone.GetComponent<CircleCollider2D>().radius * zone.transform.lossyScale.x));
+        }
+        var seen = UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => (t.GetComponent<SpriteRenderer>() != null || t.GetComponent<Collider2D>() != null)
+                && !OnCharacter(t) && Away(t, eye) <= 8)
+            .OrderBy(t => Away(t, eye));
+        foreach (var t in seen)
+        {
+            var line = t.gameObject.name + " " + Pos(t.position) + " rot " + Num(t.eulerAngles.z);
+            if (Math.Abs(t.lossyScale.x - 1) > 0.05f)
+            {
+                line += " scale " + Num(t.lossyScale.x);
+            }
+            var sprite = t.GetComponent<SpriteRenderer>();
+            if (sprite != null && sprite.color.a < 0.95f)
+            {
+                line += " alpha " + Num(sprite.color.a);
+            }
+            Console.WriteLine(line);
+        }
+    }
+
+    // The distance on the ground, the camera's height left out.
+    static float Away(Transform t, Vector3 eye)
+    {
+        return ((Vector2)(t.position - eye)).magnitude;
+    }
+
+    // A part of a character (an object with PlayerParams): its hands, weapons and their points.
+    static bool OnCharacter(Transform t)
+    {
+        for (var p = t.parent; p != null; p = p.parent)
+        {
+            if (p.GetComponent<PlayerParams>() != null)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 
     static void Show()

@@ -1,6 +1,7 @@
 // The scenes of the game, built in code with the real classes as Unity's loader builds them from the
 // scene and prefab assets (not in the repository). Serialized fields are set by reflection before Awake.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using CnControls;
 using UnityEngine;
@@ -251,14 +252,18 @@ public static class Scenes
 
         var canvas = Obj("Canvas");
         var end = Panel("EndPanel", canvas, 0).gameObject;
+        var doubleCoins = Caption("DoubleCoinsButton", end, "x2 coins");
         var gameEndUI = Add<GameEndUI>(end, "elemenatedText", Label("EndMessage", end), "playerRank", Label("EndRank", end),
             "gameTime", Label("EndTime", end), "kills", Label("EndKills", end), "coins", Label("EndCoins", end),
-            "xxButton", Caption("DoubleCoinsButton", end, "x2 coins"), "diamond", Caption("Diamond", end, "+1 diamond", false));
+            "xxButton", doubleCoins, "diamond", Caption("Diamond", end, "+1 diamond", false));
         var pickupButton = Caption("PickupButton", canvas, "Pick up");
-        Add<GameUI>(canvas, "gameTimeText", Label("GameTime", canvas), "playersText", Label("PlayersText", canvas),
+        var gameUI = Add<GameUI>(canvas, "gameTimeText", Label("GameTime", canvas), "playersText", Label("PlayersText", canvas),
             "zombiesText", Label("ZombiesText", canvas), "healthText", Label("HealthText", canvas),
             "killsText", Label("KillsText", canvas), "medkitsText", Label("MedkitsText", canvas),
             "ammoText", Label("AmmoText", canvas), "pickupButton", pickupButton, "gameEndUI", gameEndUI);
+        // The buttons that no script wires itself are wired in the scene asset.
+        pickupButton.GetComponent<Button>().onClick.AddListener(gameUI.Pickup);
+        doubleCoins.GetComponent<Button>().onClick.AddListener(gameEndUI.MultCoinsRequest);
         var notification = Label("Notification", canvas);
         Add<Notification>(notification.gameObject, "text", notification);
         var usingText = Label("Using", canvas);
@@ -362,10 +367,14 @@ public static class Scenes
             caseButtons.Add(button);
         }
         GameObject timerRoulete = Obj("CaseTimerRoulette", roulete.gameObject), timerMenu = Obj("CaseTimerMenu", cases);
-        Add<CaseController>(cases, "rouletePanel", roulete, "casesPanel", Panel("CasesPanel", cases, 1),
+        var caseController = Add<CaseController>(cases, "rouletePanel", roulete, "casesPanel", Panel("CasesPanel", cases, 1),
             "nextBonusTimerInRoulete", timerRoulete, "nextBonusTimerInMenu", timerMenu,
             "nextBonusLabel", Label("NextCaseRoulette", timerRoulete), "nextBonusLabel2", Label("NextCaseMenu", timerMenu),
             "cases", caseButtons);
+        foreach (var button in caseButtons.Append(spinButton))
+        {
+            button.GetComponent<Button>().onClick.AddListener(caseController.OpenCase);
+        }
 
         // The quests.
         var quests = Obj("Quests");

@@ -129,6 +129,8 @@ public static class Engine
         toDestroy.Clear();
         timed.Clear();
         Physics2D.Clear();
+        // The new scene has drawn nothing yet.
+        GUI.labels.Clear();
         building = true;
         scenes[name]();
         building = false;
