@@ -63,10 +63,11 @@ public class PlayerAI : MonoBehaviour
     public void RePosition()
     {
         // Bots more than 20 units from the human player are moved to a random point within 20
-        // units of a random entry in players, which keeps them near the action.
+        // units of a random entry in players, which keeps them near the action; with no one left in
+        // players they stay.
         float dis = Vector3.Distance(transform.position, GameController.instance.player.transform.position);
 
-        if (dis > 20f)
+        if (dis > 20f && GameController.instance.players.Count > 0)
         {
             GameObject go = GameController.instance.players[Random.Range(0, GameController.instance.players.Count)];
             Vector2 rand = Random.insideUnitCircle;

@@ -126,12 +126,13 @@ public class PlayerIvent : MonoBehaviour
     {
         if (IsWeapon(type))
         {
-            // Both prefab and ammo come from the currently selected weapon, not from type, so a
-            // dropped item mirrors whatever is equipped.
-            GameObject prefab = weapons.selectedWeapon.dropedWeapon;
+            // Both prefab and ammo come from this character's weapon of that type, so each slot
+            // drops its own gun.
+            Weapon weapon = System.Array.Find(GetComponentsInChildren<Weapon>(true), w => w.objectType == type);
+            GameObject prefab = weapon.dropedWeapon;
             GameObject go = Instantiate(prefab, transform.position, Quaternion.Euler(0f, 0f, 0f));
             go.GetComponent<Rigidbody2D>().AddForce(new Vector2((float)Random.Range(-200, 200), (float)Random.Range(-200, 200)));
-            go.GetComponent<WeaponObject>().ammo = weapons.selectedWeapon.ammo;
+            go.GetComponent<WeaponObject>().ammo = weapon.ammo;
         }
     }
 

@@ -58,6 +58,11 @@ public class WorldGen : MonoBehaviour
             // loop runs.
             Destroy(map.transform.GetChild(ind).gameObject);
         }
+
+        // Hidden at once, so the new map's overlap checks do not see the old objects, and the old
+        // Map object goes with its children.
+        map.SetActive(false);
+        Destroy(map);
     }
 
     [ContextMenu("Test")]
@@ -76,11 +81,10 @@ public class WorldGen : MonoBehaviour
         {
             for (int y = 0; y < mapSize; y++)
             {
-                // Border indices are fixed for a 100-cell map: water fills rows and columns 0-2
-                // and 97-99.
+                // Water fills the three outer rows and columns: 0-2 and 97-99 on a 100-cell map.
                 if( // Generation water
                     x >= 0 && x < 3 || y >= 0 && y < 3 ||
-                    x <= 99 && x > 96 || y <= 99 && y > 96
+                    x <= mapSize - 1 && x > mapSize - 4 || y <= mapSize - 1 && y > mapSize - 4
                     )
                 {
                     // World position mirrors the index. With mapSize 100, x = 0 sits at 50 and x =
@@ -102,12 +106,12 @@ public class WorldGen : MonoBehaviour
                     }
                 }
 
-                // A one-cell sand ring at index 3 and 96, just inside the water.
+                // A one-cell sand ring at index 3 and mapSize - 4, just inside the water.
                 if ( // Generation sand
-                     (x == 3 && x < 96 && y > 2 && y < 97) ||
-                     (y == 3 && y < 96 && x > 2 && x < 97) ||
-                     (y == 96 && x > 2 && x < 97) ||
-                     (x == 96 && y > 3 && y < 96)
+                     (x == 3 && x < mapSize - 4 && y > 2 && y < mapSize - 3) ||
+                     (y == 3 && y < mapSize - 4 && x > 2 && x < mapSize - 3) ||
+                     (y == mapSize - 4 && x > 2 && x < mapSize - 3) ||
+                     (x == mapSize - 4 && y > 3 && y < mapSize - 4)
                     )
                 {
                     GameObject sandTile = Instantiate(sand, new Vector3(mapSize / 2 - x, mapSize / 2 - y, 0), Quaternion.identity);
@@ -130,9 +134,9 @@ public class WorldGen : MonoBehaviour
 
         // Genration building
 
-        for (int x = 4; x < 96; x++)
+        for (int x = 4; x < mapSize - 4; x++)
         {
-            for (int y = 4; y < 96; y++)
+            for (int y = 4; y < mapSize - 4; y++)
             {
                 // An integer xScale puts every sample on integer coordinates, where Perlin noise
                 // gives the same value everywhere. A fractional scale gives variation.
@@ -184,9 +188,9 @@ public class WorldGen : MonoBehaviour
 
 
         // Generation wood
-        for (int x = 4; x < 96; x++)
+        for (int x = 4; x < mapSize - 4; x++)
         {
-            for (int y = 4; y < 96; y++)
+            for (int y = 4; y < mapSize - 4; y++)
             {
                 float xCoord = x * xScale;
                 float yCoord = y * xScale;
@@ -206,9 +210,9 @@ public class WorldGen : MonoBehaviour
         }
 
         // Generation rock
-        for (int x = 4; x < 96; x++)
+        for (int x = 4; x < mapSize - 4; x++)
         {
-            for (int y = 4; y < 96; y++)
+            for (int y = 4; y < mapSize - 4; y++)
             {
                 // Rocks and loot both sample a fixed 1.4 scale and ignore xScale. They follow one
                 // noise pattern with different thresholds.
@@ -240,9 +244,9 @@ public class WorldGen : MonoBehaviour
 
         // Generation loot
 
-        for (int x = 4; x < 96; x++)
+        for (int x = 4; x < mapSize - 4; x++)
         {
-            for (int y = 4; y < 96; y++)
+            for (int y = 4; y < mapSize - 4; y++)
             {
                 float xCoord = x * 1.4f;
                 float yCoord = y * 1.4f;

@@ -34,9 +34,9 @@ public class ZoneController : MonoBehaviour
             zoneMask.transform.position = Vector3.MoveTowards(zoneMask.transform.position, newZonePos,
                 (Time.deltaTime / zoneSpeedMultipiler) * zoneSpeed);
 
-            // The end is judged by scale alone. MoveTowards lands exactly on its target, so this
-            // equality test is reached.
-            if (zoneMask.transform.localScale == newZoneSize)
+            // The end waits for both scale and position. MoveTowards lands exactly on its target,
+            // so these equality tests are reached.
+            if (zoneMask.transform.localScale == newZoneSize && zoneMask.transform.position == newZonePos)
             {
                 movement = false;
                 GameController.instance.ZoneEndMovement();

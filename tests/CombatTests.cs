@@ -46,6 +46,7 @@ public class CombatTests
         bot.transform.position = new Vector3(3, 0, 0);
         bot.health = 20;
         Give(bot.gameObject, Type.Pistol, 5);
+        bot.GetComponent<PlayerIvent>().inventory[1] = Type.Sniper;
         var rock = Spawn("rock1", 6, 0).GetComponent<WorldObject>();
         Give(game.player, Type.Pistol, 5);
         Aim(game, true);
@@ -55,7 +56,7 @@ public class CombatTests
         Assert.Equal(count, bot.gameRank);
         Assert.Equal(1, human.kills);
         Assert.DoesNotContain(bot.gameObject, game.players);
-        Assert.Equal(Type.Pistol, Object.FindObjectsOfType<WeaponObject>().Single().objectType);
+        Assert.Equal(new[] { Type.Pistol, Type.Sniper }, Object.FindObjectsOfType<WeaponObject>().Select(w => w.objectType).OrderBy(t => t));
         Assert.InRange(rock.Health, 0, 80);
 
         var killer = game.players[1];

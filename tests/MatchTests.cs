@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -25,6 +26,17 @@ public class MatchTests
         }
         Assert.All(new[] { "Tree(Clone)", "Rock(Clone)", "Crate(Clone)" }, n => Assert.NotEmpty(tiles[n]));
         Assert.NotEmpty(Object.FindObjectsOfType<PickableObject>());
+
+        // Made again, the old map is gone first; a smaller map keeps its water border.
+        var gen = Object.FindObjectOfType<WorldGen>();
+        var regen = typeof(WorldGen).GetField("regen", BindingFlags.NonPublic | BindingFlags.Instance);
+        regen.SetValue(gen, true);
+        Engine.Step();
+        Assert.NotEmpty(Object.FindObjectsOfType<HouseObject>());
+        typeof(WorldGen).GetField("mapSize", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gen, 50);
+        regen.SetValue(gen, true);
+        Engine.Step();
+        Assert.Equal(564, Object.FindObjectsOfType<SpriteRenderer>().Count(s => s.gameObject.name == "Water(Clone)"));
     }
 
     // Bots spawn in the countdown, then InGame with the first zone; under two players left, H wins.
@@ -150,7 +162,9 @@ public class MatchTests
         zone.sizeSpeed = 0.5f;
         Engine.Run(1.84f);
         Assert.Equal(0.45f, zone.zoneMask.transform.localScale.x, 3);
-        Assert.True(Vector3.Distance(Vector3.MoveTowards(Vector3.zero, next, 3.12f), zone.zoneMask.transform.position) < 0.1f);
+        Assert.True(Vector3.Distance(Vector3.MoveTowards(Vector3.zero, next, 3.64f), zone.zoneMask.transform.position) < 0.1f);
+        Engine.Run(18);
+        Assert.Equal(next, zone.zoneMask.transform.position);
         Assert.Equal(0.225f, zone.zoneDebug.transform.localScale.x, 3);
 
         game.currentZone = 4;
@@ -253,7 +267,7 @@ public class MatchTests
         Assert.NotEqual(PlayerIvent.ObjectType.Hand, weapons.selectedWeapon.objectType);
     }
 
-    // SuperMove bursts a bot for 2 s; RePosition moves only bots over 20 from H.
+    // SuperMove bursts a bot for 2 s; RePosition moves only bots over 20 from H, and only while someone is left.
     [Fact]
     public void Bots_SuperMoveAndRePosition()
     {
@@ -278,6 +292,10 @@ public class MatchTests
         bot.transform.position = h + new Vector3(60, 0, 0);
         bot.RePosition();
         Assert.InRange(Vector3.Distance(h, bot.transform.position), 0, 20);
+        game.players.Clear();
+        bot.transform.position = h + new Vector3(60, 0, 0);
+        bot.RePosition();
+        Assert.Equal(h + new Vector3(60, 0, 0), bot.transform.position);
     }
 
     private static PlayerAI Spawn(GameObject prefab, Vector3 at)
