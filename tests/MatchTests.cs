@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -28,13 +27,10 @@ public class MatchTests
         Assert.NotEmpty(Object.FindObjectsOfType<PickableObject>());
 
         // Made again, the old map is gone first; a smaller map keeps its water border.
-        var gen = Object.FindObjectOfType<WorldGen>();
-        var regen = typeof(WorldGen).GetField("regen", BindingFlags.NonPublic | BindingFlags.Instance);
-        regen.SetValue(gen, true);
+        var gen = Scenes.Set(Object.FindObjectOfType<WorldGen>(), "regen", true);
         Engine.Step();
         Assert.NotEmpty(Object.FindObjectsOfType<HouseObject>());
-        typeof(WorldGen).GetField("mapSize", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gen, 50);
-        regen.SetValue(gen, true);
+        Scenes.Set(gen, "mapSize", 50, "regen", true);
         Engine.Step();
         Assert.Equal(564, Object.FindObjectsOfType<SpriteRenderer>().Count(s => s.gameObject.name == "Water(Clone)"));
     }
