@@ -33,7 +33,7 @@ public class HouseObject : MonoBehaviour
             yield return null;
         }
 
-        roof.color = new Color(1, 1, 1, 1);
+        roof.color = Color.white;
     }
 
     private IEnumerator IHideRoof()

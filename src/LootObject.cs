@@ -15,7 +15,7 @@ public class LootObject : WorldObject
             // above 80 spawn it.
             if ((int)(UnityEngine.Random.value * 100f) > 100 - loot[i].chance / 2)
             {
-                GameObject obj = Instantiate(loot[i].lootObject, transform.position, Quaternion.Euler(0, 0, 0));
+                GameObject obj = Instantiate(loot[i].lootObject, transform.position, Quaternion.identity);
                 obj.GetComponent<Rigidbody2D>().AddForce(new Vector2(Random.Range(-200, 200), Random.Range(-200, 200)));
             }
         }

@@ -106,7 +106,7 @@ public class PlayerAI : MonoBehaviour
 
         for (int i = 0; i < sprites.Length; i++)
         {
-            sprites[i].color = new Color(1f, 1f, 1f, 1f);
+            sprites[i].color = Color.white;
         }
 
         GetComponent<Rigidbody2D>().isKinematic = false;
@@ -138,10 +138,9 @@ public class PlayerAI : MonoBehaviour
     /// </summary>
     public float CalcRotDir(Vector3 dir)
     {
-        float num;
-        num = Mathf.Atan2(dir.y, dir.x) * 57.29578f;
-        num += 90f;
-        return 180f + num;
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+        angle += 90f;
+        return 180f + angle;
     }
 
     public void SuperMove()

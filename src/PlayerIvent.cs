@@ -130,7 +130,7 @@ public class PlayerIvent : MonoBehaviour
             // drops its own gun.
             Weapon weapon = System.Array.Find(GetComponentsInChildren<Weapon>(true), w => w.objectType == type);
             GameObject prefab = weapon.dropedWeapon;
-            GameObject go = Instantiate(prefab, transform.position, Quaternion.Euler(0f, 0f, 0f));
+            GameObject go = Instantiate(prefab, transform.position, Quaternion.identity);
             go.GetComponent<Rigidbody2D>().AddForce(new Vector2((float)Random.Range(-200, 200), (float)Random.Range(-200, 200)));
             go.GetComponent<WeaponObject>().ammo = weapon.ammo;
         }

@@ -86,9 +86,9 @@ public class PlayerMovement : MonoBehaviour
 
     private void Aiming()
     {
-        // Same angle formula as the bots, with 57.29578 converting radians to degrees; a zero
-        // joystick delta gives atan2(0, 0) = 0, so the body settles at 270.
-        rot = Mathf.Atan2(aimingJoy.delta.y, aimingJoy.delta.x) * 57.29578f;
+        // Same angle formula as the bots; a zero joystick delta gives atan2(0, 0) = 0, so the body
+        // settles at 270.
+        rot = Mathf.Atan2(aimingJoy.delta.y, aimingJoy.delta.x) * Mathf.Rad2Deg;
         rot += 90f;
         rb.rotation = 180f + rot;
     }

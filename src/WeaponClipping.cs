@@ -36,7 +36,7 @@ public class WeaponClipping : MonoBehaviour
         }
         else
         {
-            transform.localScale = new Vector3(1, 1, 1);
+            transform.localScale = Vector3.one;
 
             weapon.inWall = false;
 

@@ -43,7 +43,7 @@ public class WoodObject : WorldObject
             yield return null;
         }
 
-        render.color = new Color(1, 1, 1, 1);
+        render.color = Color.white;
     }
 
     private IEnumerator IHideWood()

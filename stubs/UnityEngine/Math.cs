@@ -139,8 +139,6 @@ public struct Quaternion
 
     public static Quaternion identity => new Quaternion(0);
 
-    public static Quaternion Euler(float x, float y, float z) => new Quaternion(z);
-
     // z in 0..360.
     public Vector3 eulerAngles
     {
@@ -206,6 +204,8 @@ public struct Bounds
 
 public static class Mathf
 {
+    public const float Rad2Deg = (float)(180 / Math.PI);
+
     public static float Abs(float f) => Math.Abs(f);
 
     public static float Sin(float f) => (float)Math.Sin(f);
