@@ -48,7 +48,7 @@ public class CaseController : MonoBehaviour
 
             // A free case is granted once three hours have passed since the stored date; the count
             // is capped at one.
-            if ((currentTime - lastCaseDate).TotalHours >= 3)
+            if (time.TotalHours >= 3)
             {
                 PlayerPrefs.SetString("LastCaseDate", currentTime.ToString());
 
@@ -69,8 +69,8 @@ public class CaseController : MonoBehaviour
 
             // Counts down from 2:59:59; e.g. 1 h 20 min 15 s elapsed shows "1:39:44". Parts are
             // not zero-padded.
-            this.nextBonusLabel.text = string.Empty + (2  - time.Hours) + ":" + (59 - time.Minutes) + ":" + (59 - time.Seconds);
-            this.nextBonusLabel2.text = (2  - time.Hours) + ":" + (59 - time.Minutes) + ":" + (59 - time.Seconds);
+            this.nextBonusLabel.text = (2 - time.Hours) + ":" + (59 - time.Minutes) + ":" + (59 - time.Seconds);
+            this.nextBonusLabel2.text = (2 - time.Hours) + ":" + (59 - time.Minutes) + ":" + (59 - time.Seconds);
         }
         else
         {

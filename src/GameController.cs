@@ -188,7 +188,7 @@ public class GameController : MonoBehaviour
     {
         zoneController.movement = false;
         currentZone++;
-        if (instance.gameMode == GameMode.Zombie)
+        if (gameMode == GameMode.Zombie)
         {
             if (currentZone < zoneTimes.Count)
             {

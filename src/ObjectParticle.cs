@@ -11,7 +11,7 @@ public class ObjectParticle:MonoBehaviour
    {
       if (other.gameObject.tag == "Player")
       {
-         Instantiate(particle,other.bounds.ClosestPoint(transform.position), Quaternion.identity);;
+         Instantiate(particle,other.bounds.ClosestPoint(transform.position), Quaternion.identity);
       }
    }
    

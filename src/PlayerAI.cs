@@ -187,7 +187,7 @@ public class PlayerAI : MonoBehaviour
         }
         else
         {
-            if ((botType == BotType.Normal || botType == BotType.Friend))
+            if (botType == BotType.Normal || botType == BotType.Friend)
             {
                 // The wander point is refreshed every 5 seconds even while a target is being
                 // chased.

@@ -131,7 +131,7 @@ public class PlayerIvent : MonoBehaviour
             Weapon weapon = System.Array.Find(GetComponentsInChildren<Weapon>(true), w => w.objectType == type);
             GameObject prefab = weapon.dropedWeapon;
             GameObject go = Instantiate(prefab, transform.position, Quaternion.identity);
-            go.GetComponent<Rigidbody2D>().AddForce(new Vector2((float)Random.Range(-200, 200), (float)Random.Range(-200, 200)));
+            go.GetComponent<Rigidbody2D>().AddForce(new Vector2(Random.Range(-200, 200), Random.Range(-200, 200)));
             go.GetComponent<WeaponObject>().ammo = weapon.ammo;
         }
     }

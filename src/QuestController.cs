@@ -94,7 +94,7 @@ public class QuestController : MonoBehaviour
 
         TimeSpan difference = date - lastDate;
 
-        if ((date - lastDate).Days >= 1)
+        if (difference.Days >= 1)
         {
             PlayerPrefs.SetString("LastQuestsDate", date.ToString());
 

@@ -96,7 +96,7 @@ public class RouleteController : MonoBehaviour
 
         yield return new WaitForSeconds(4f);
 
-        UnityEngine.Debug.Log(closest.type + " revard: " + closest.revard);
+        Debug.Log(closest.type + " revard: " + closest.revard);
 
         if (closest.type == RouleteItem.RouleteItemType.Coins)
         {

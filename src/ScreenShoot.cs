@@ -5,8 +5,7 @@ public class ScreenShoot : MonoBehaviour
 {
     public static Texture2D TakeScreenShot()
     {
-        Texture2D bkgImage=Screenshot();
-        return bkgImage;
+        return Screenshot();
     }
     
         private static  Texture2D Screenshot ()
@@ -40,7 +39,7 @@ public class ScreenShoot : MonoBehaviour
             byte[] bytes = tex.EncodeToPNG();
             
             // Writes the PNG to fileName as given, replacing any file already there.
-            System.IO.File.WriteAllBytes(fileName, bytes);
+            File.WriteAllBytes(fileName, bytes);
             return tex;
         }
 

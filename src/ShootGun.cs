@@ -26,7 +26,7 @@ public class ShootGun : Weapon
             // degrees on top of the random spread.
             for (int  amount = 0; amount < 5; amount ++)
             {
-                GameObject shootObject = Instantiate(bullet, shootPos.position, transform.rotation) as GameObject;
+                GameObject shootObject = Instantiate(bullet, shootPos.position, transform.rotation);
                 Bullet bulletObj = shootObject.GetComponent<Bullet>();
                 Rigidbody2D body = shootObject.GetComponent<Rigidbody2D>();
 

@@ -265,16 +265,12 @@ public class WorldGen : MonoBehaviour
                         {
                             // Each entry here rolls at its full chance, not half as in LootObject,
                             // so several items can spawn in one cell.
-                            if ((int)(UnityEngine.Random.value * 100f) > 100 - loot[i].chance)
+                            if ((int)(Random.value * 100f) > 100 - loot[i].chance)
                             {
                                 GameObject obj = Instantiate(loot[i].lootObject, new Vector3(mapSize / 2 - x, mapSize / 2 - y, 0), Quaternion.identity);
                                 // Loot prefabs need a Rigidbody2D for this scatter push.
                                 obj.GetComponent<Rigidbody2D>().AddForce(new Vector2(Random.Range(-200, 200), Random.Range(-200, 200)));
                                 obj.transform.SetParent(map.transform);
-                            }
-                            else
-                            {
-                                continue;
                             }
                         }
                     }
