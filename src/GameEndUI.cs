@@ -37,7 +37,7 @@ public class GameEndUI : MonoBehaviour {
 
 
 
-    private bool isShowed = false;
+    private bool isShown = false;
     private int roundCoins;
     void Awake () 
 	{
@@ -49,15 +49,15 @@ public class GameEndUI : MonoBehaviour {
 	/// </summary>
 	public void Show (PlayerParams param, bool winner)
 	{
-		if(isShowed)
+		if(isShown)
 		{
 			return;
 		}
 		        if (winner && PlayerPrefs.GetInt("IsElite") == 1)
             {
                 diamond.SetActive(true);
-                int dias = PlayerPrefs.GetInt("Diamonds");
-                PlayerPrefs.SetInt("Diamonds", dias + 1);
+                int diamonds = PlayerPrefs.GetInt("Diamonds");
+                PlayerPrefs.SetInt("Diamonds", diamonds + 1);
             }
             else
             {
@@ -66,7 +66,7 @@ public class GameEndUI : MonoBehaviour {
 		      if(PlayerPrefs.GetInt("DisableADS") == 0){
                 AdsMaster.ShowInterstitial(null, null);
             }
-		isShowed = true;
+		isShown = true;
 		// Rank text and win message are set only in Zombie mode.
 		if (GameController.instance.gameMode == GameController.GameMode.Zombie) {
 			if(!winner)
@@ -113,45 +113,45 @@ public class GameEndUI : MonoBehaviour {
         // Zombies are paid by remaining player count, others by gameRank.
         if (GameController.instance.isZombie)
         {
-            int l = GameController.instance.players.Count;
+            int playersLeft = GameController.instance.players.Count;
             // Bands: 21–30 adds 5, 11–20 adds 10, 6–10 adds 20, 5 to 2 fixed amounts, 0 adds 100;
             // other values add nothing.
-            if (l <= 30 && l > 20)
+            if (playersLeft <= 30 && playersLeft > 20)
             {
                 roundCoins += 5;
             }
 
-            if (l <= 20 && l > 10)
+            if (playersLeft <= 20 && playersLeft > 10)
             {
                 roundCoins += 10;
             }
 
-            if (l <= 10 && l > 5)
+            if (playersLeft <= 10 && playersLeft > 5)
             {
                 roundCoins += 20;
             }
 
-            if (l == 5)
+            if (playersLeft == 5)
             {
                 roundCoins += 25;
             }
 
-            if (l == 4)
+            if (playersLeft == 4)
             {
                 roundCoins += 30;
             }
 
-            if (l == 3)
+            if (playersLeft == 3)
             {
                 roundCoins += 40;
             }
 
-            if (l == 2)
+            if (playersLeft == 2)
             {
                 roundCoins += 50;
             }
 
-            if (l == 0)
+            if (playersLeft == 0)
             {
                 roundCoins += 100;
             }

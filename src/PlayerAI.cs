@@ -56,7 +56,7 @@ public class PlayerAI : MonoBehaviour
         }
         else
         {
-            StartCoroutine(IBinking());
+            StartCoroutine(IBlinking());
         }
     }
 
@@ -75,7 +75,7 @@ public class PlayerAI : MonoBehaviour
         }
     }
 
-    private IEnumerator IBinking()
+    private IEnumerator IBlinking()
     {
         // Kinematic with zero speed keeps the spawning zombie frozen and unpushed while it blinks.
         GetComponent<Rigidbody2D>().isKinematic = true;
@@ -127,9 +127,9 @@ public class PlayerAI : MonoBehaviour
 
     public Vector3 GetRandomPos(float radius)
     {
-        Vector3 a = transform.position + Random.insideUnitSphere * radius;
-        a.z = 0f;
-        return a;
+        Vector3 pos = transform.position + Random.insideUnitSphere * radius;
+        pos.z = 0f;
+        return pos;
     }
 
     /// <summary>
@@ -155,8 +155,8 @@ public class PlayerAI : MonoBehaviour
 
     public void FixedUpdate()
     {
-        Vector3 vector = Vector3.zero;
-        float num = 0f;
+        Vector3 direction = Vector3.zero;
+        float rotation = 0f;
         newTargetTimer += Time.deltaTime;
         newPosTimer += Time.deltaTime;
 
@@ -165,17 +165,17 @@ public class PlayerAI : MonoBehaviour
         if (!playerParams.inPseudoZone)
         {
             movePos = ZoneController.instance.zoneDebug.transform.position;
-            vector = (movePos - transform.position).normalized;
-            num = CalcRotDir(vector);
-            rb.velocity = vector * speed * 1.4f;
-            rb.rotation = num;
+            direction = (movePos - transform.position).normalized;
+            rotation = CalcRotDir(direction);
+            rb.velocity = direction * speed * 1.4f;
+            rb.rotation = rotation;
         }
         else if (superMove)
         {
-            vector = (movePos - transform.position).normalized;
-            num = CalcRotDir(vector);
-            rb.velocity = vector * speed * 1.4f;
-            rb.rotation = num;
+            direction = (movePos - transform.position).normalized;
+            rotation = CalcRotDir(direction);
+            rb.velocity = direction * speed * 1.4f;
+            rb.rotation = rotation;
             superMoveTimer += Time.deltaTime;
 
             // A burst lasts just over 2 seconds of fixed steps before normal behaviour resumes.
@@ -205,8 +205,8 @@ public class PlayerAI : MonoBehaviour
                         newTargetTimer = 0f;
                     }
 
-                    vector = (movePos - transform.position).normalized;
-                    num = CalcRotDir(vector);
+                    direction = (movePos - transform.position).normalized;
+                    rotation = CalcRotDir(direction);
                 }
                 else
                 {
@@ -220,8 +220,8 @@ public class PlayerAI : MonoBehaviour
                     }
                     else
                     {
-                        vector = (target.transform.position - transform.position).normalized;
-                        num = CalcRotDir(vector);
+                        direction = (target.transform.position - transform.position).normalized;
+                        rotation = CalcRotDir(direction);
 
                         if (playerWeapons.selectedWeapon.objectType != PlayerIvent.ObjectType.Hand)
                         {
@@ -231,11 +231,11 @@ public class PlayerAI : MonoBehaviour
                             // closing in.
                             if (dis < 2f)
                             {
-                                vector = -vector;
+                                direction = -direction;
                             }
                         }
 
-                        vector.Normalize();
+                        direction.Normalize();
                         // Shoot is called every fixed step while a target is held; any fire rate
                         // has to be enforced inside the weapon.
                         playerWeapons.selectedWeapon.Shoot();
@@ -265,8 +265,8 @@ public class PlayerAI : MonoBehaviour
                         newTargetTimer = 0f;
                     }
 
-                    vector = (movePos - transform.position).normalized;
-                    num = CalcRotDir(vector);
+                    direction = (movePos - transform.position).normalized;
+                    rotation = CalcRotDir(direction);
                 }
                 else
                 {
@@ -278,8 +278,8 @@ public class PlayerAI : MonoBehaviour
                     }
                     else
                     {
-                        vector = (target.transform.position - transform.position).normalized;
-                        num = CalcRotDir(vector);
+                        direction = (target.transform.position - transform.position).normalized;
+                        rotation = CalcRotDir(direction);
 
                         playerWeapons.selectedWeapon.Shoot();
 
@@ -293,12 +293,12 @@ public class PlayerAI : MonoBehaviour
             }
 
             // Velocity eases toward the goal at a rate of 5 per second instead of snapping, and
-            // nothing moves outside InGame. Camper bots keep a zero goal vector here and so slow
+            // nothing moves outside InGame. Camper bots keep a zero goal direction here and so slow
             // to a stop.
             if (GameController.instance.gameState == GameController.GameState.InGame)
             {
-                rb.velocity = Vector2.Lerp(rb.velocity, vector * speed, Time.deltaTime * 5f);
-                rb.rotation = num;
+                rb.velocity = Vector2.Lerp(rb.velocity, direction * speed, Time.deltaTime * 5f);
+                rb.rotation = rotation;
             }
         }
     }
@@ -307,18 +307,18 @@ public class PlayerAI : MonoBehaviour
     {
         GameObject result = null;
         // Compares squared distances to avoid square roots; an empty array returns null.
-        float num = float.PositiveInfinity;
+        float closestSqrDistance = float.PositiveInfinity;
         Vector3 position = transform.position;
 
-        foreach (Collider2D collider2D in enemies)
+        foreach (Collider2D enemy in enemies)
         {
-            Vector3 vector = collider2D.transform.position - position;
-            float sqrMagnitude = vector.sqrMagnitude;
+            Vector3 offset = enemy.transform.position - position;
+            float sqrMagnitude = offset.sqrMagnitude;
 
-            if (sqrMagnitude < num)
+            if (sqrMagnitude < closestSqrDistance)
             {
-                num = sqrMagnitude;
-                result = collider2D.gameObject;
+                closestSqrDistance = sqrMagnitude;
+                result = enemy.gameObject;
             }
         }
 
@@ -387,24 +387,24 @@ public class PlayerAI : MonoBehaviour
 
         if (power == 1)
         {
-            int num = Random.Range(0, 4);
+            int roll = Random.Range(0, 4);
 
-            if (num == 0)
+            if (roll == 0)
             {
                 playerIvent.inventory[0] = PlayerIvent.ObjectType.Pistol;
             }
 
-            if (num == 1)
+            if (roll == 1)
             {
                 playerIvent.inventory[0] = PlayerIvent.ObjectType.ShootGun;
             }
 
-            if (num == 2)
+            if (roll == 2)
             {
                 playerIvent.inventory[0] = PlayerIvent.ObjectType.Sniper;
             }
 
-            if (num == 3)
+            if (roll == 3)
             {
                 playerIvent.inventory[0] = PlayerIvent.ObjectType.Automatic;
             }

@@ -10,7 +10,7 @@ public class PlayerAttack : MonoBehaviour
     private Animator rightHandAnim;
     private CnControls.SimpleJoystick aimingJoy;
     private PlayerParams playerParams;
-    private float atackTimer;
+    private float attackTimer;
 
     private void Start()
     {
@@ -24,11 +24,11 @@ public class PlayerAttack : MonoBehaviour
     {
         if (aimingJoy.used)
         {
-            atackTimer += Time.deltaTime;
+            attackTimer += Time.deltaTime;
 
-            if (atackTimer > 0.3f)
+            if (attackTimer > 0.3f)
             {
-                atackTimer = 0f;
+                attackTimer = 0f;
                 // Left or right is chosen with equal chance on each swing.
                 if (Random.Range(0, 2) == 0)
                 {

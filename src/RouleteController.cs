@@ -78,17 +78,17 @@ public class RouleteController : MonoBehaviour
     public void StartRoulete()
     {
         StopAllCoroutines();
-        StartCoroutine(IRoutele());
+        StartCoroutine(IRoulete());
     }
 
-    private IEnumerator IRoutele()
+    private IEnumerator IRoulete()
     {
         altButtons.Fade(0.1f);
         PlayerPrefs.SetInt("Cases", 0);
 
         int id = PlayerPrefs.GetInt("RouteleID");
 
-        var closest = items[id];
+        var prize = items[id];
 
         anim.Play("Item" + (id + 1));
 
@@ -96,29 +96,29 @@ public class RouleteController : MonoBehaviour
 
         yield return new WaitForSeconds(4f);
 
-        Debug.Log(closest.type + " revard: " + closest.revard);
+        Debug.Log(prize.type + " revard: " + prize.revard);
 
-        if (closest.type == RouleteItem.RouleteItemType.Coins)
+        if (prize.type == RouleteItem.RouleteItemType.Coins)
         {
             int val = PlayerPrefs.GetInt("Coins");
-            PlayerPrefs.SetInt("Coins", val + closest.revard);
+            PlayerPrefs.SetInt("Coins", val + prize.revard);
         }
 
-        if(closest.type == RouleteItem.RouleteItemType.Diamond)
+        if(prize.type == RouleteItem.RouleteItemType.Diamond)
         {
             int val = PlayerPrefs.GetInt("Diamonds");
-            PlayerPrefs.SetInt("Diamonds", val + closest.revard);
+            PlayerPrefs.SetInt("Diamonds", val + prize.revard);
         }
 
-        if(closest.type == RouleteItem.RouleteItemType.Skin)
+        if(prize.type == RouleteItem.RouleteItemType.Skin)
         {
-            PlayerPrefs.SetInt("Skin" + closest.revard, 1);
+            PlayerPrefs.SetInt("Skin" + prize.revard, 1);
         }
 
-        if(closest.sprite != null)
-            rouletePrize.ShowPrize(closest.type, closest.revard, closest.sprite);
+        if(prize.sprite != null)
+            rouletePrize.ShowPrize(prize.type, prize.revard, prize.sprite);
         else
-            rouletePrize.ShowPrize(closest.type, closest.revard, null);
+            rouletePrize.ShowPrize(prize.type, prize.revard, null);
 
         PlayerPrefs.SetInt("RouteleID", id + 1);
 

@@ -22,16 +22,16 @@ public class ShootGun : Weapon
             // This stays false until Weapon.Update reaches shootSpeed again.
             allowShoot = false;
 
-            // Five pellets per shot. The fan offset (2.5 - amount) * 4 gives 10, 6, 2, -2 and -6
+            // Five pellets per shot. The fan offset (2.5 - pellet) * 4 gives 10, 6, 2, -2 and -6
             // degrees on top of the random spread.
-            for (int  amount = 0; amount < 5; amount ++)
+            for (int pellet = 0; pellet < 5; pellet++)
             {
                 GameObject shootObject = Instantiate(bullet, shootPos.position, transform.rotation);
                 Bullet bulletObj = shootObject.GetComponent<Bullet>();
                 Rigidbody2D body = shootObject.GetComponent<Rigidbody2D>();
 
                 shootObject.transform.eulerAngles += new Vector3(0, 0, Random.Range(-accuracy, accuracy));
-                shootObject.transform.eulerAngles += new Vector3(0, 0, (2.5f - amount) * 4);
+                shootObject.transform.eulerAngles += new Vector3(0, 0, (2.5f - pellet) * 4);
                 body.AddForce(shootObject.transform.up * bulletSpeed);
 
                 bulletObj.owner = playerParams;

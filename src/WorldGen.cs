@@ -26,7 +26,7 @@ public class WorldGen : MonoBehaviour
     private GameObject map;
 
 
-    [Header("Generatop")]
+    [Header("Generator")]
     [SerializeField]
     [Range(4, 100)]
     private int mapSize = 100;
@@ -132,7 +132,7 @@ public class WorldGen : MonoBehaviour
             }
         }
 
-        // Genration building
+        // Generation building
 
         for (int x = 4; x < mapSize - 4; x++)
         {

@@ -56,11 +56,11 @@ public class ZoneController : MonoBehaviour
         }
         else
         {
-            var randomCirclePosX = Random.insideUnitCircle;
+            var randomCirclePos = Random.insideUnitCircle;
 
             // The shift uses the size before halving. From 0.45 the centre moves up to 22.5 units,
             // then the size becomes 0.225.
-            newZonePos += new Vector3(randomCirclePosX.x, randomCirclePosX.y, 0) * (50f * newZoneSize.x);
+            newZonePos += new Vector3(randomCirclePos.x, randomCirclePos.y, 0) * (50f * newZoneSize.x);
             newZoneSize = newZoneSize / 2;
         }
 
@@ -80,8 +80,8 @@ public class ZoneController : MonoBehaviour
     public Vector3 RandomPosInZone()
     {
         // The radius is 50 times the target size, measured from the zone's centre.
-        var randomCirclePosX = Random.insideUnitCircle;
+        var randomCirclePos = Random.insideUnitCircle;
 
-        return newZonePos + new Vector3(randomCirclePosX.x, randomCirclePosX.y, 0) * (50f * newZoneSize.x);
+        return newZonePos + new Vector3(randomCirclePos.x, randomCirclePos.y, 0) * (50f * newZoneSize.x);
     }
 }
