@@ -6,7 +6,7 @@ using Random = UnityEngine.Random;
 using Type = PlayerIvent.ObjectType;
 
 /// <summary>
-/// Jobs 8 to 14: weapons, damage, pickups, the medkit, world objects and effects, the HUD.
+/// Weapons, damage, pickups, the medkit, world objects and effects, the HUD.
 /// </summary>
 public class CombatTests
 {
@@ -203,6 +203,24 @@ public class CombatTests
         house.transform.eulerAngles = new Vector3(0, 0, 90);
         Engine.Step();
         Assert.Equal(0, house.GetComponentInChildren<DisableRotation>().transform.eulerAngles.z);
+    }
+
+    [Fact]
+    public void Crate_BreaksOnce_DroppingLootAndParticlesOnce()
+    {
+        Scene.Load("Game");
+        var worldGen = Object.FindObjectOfType<WorldGen>();
+        var crate = Object.Instantiate(Scene.Get<GameObject>(worldGen, "rock2"), new Vector3(30, 30, 0), Quaternion.identity);
+        var healthKit = Scene.Get<Loot[]>(worldGen, "loot")[0].lootObject;
+        Scenes.Set(crate.GetComponent<LootObject>(), "loot", new[] { new Loot { lootObject = healthKit, chance = 202 } });
+        int kits = Object.FindObjectsOfType<HealthKit>().Length, particles = Object.FindObjectsOfType<AutoDestroy>().Length;
+
+        crate.GetComponent<LootObject>().Damage(60);
+
+        Assert.Equal(kits + 1, Object.FindObjectsOfType<HealthKit>().Length);
+        // One puff for the damage and one for the break.
+        Assert.Equal(particles + 2, Object.FindObjectsOfType<AutoDestroy>().Length);
+        Assert.False(crate);
     }
 
     [Fact]

@@ -133,6 +133,30 @@ public class MatchTests
         Assert.Contains("kill you, loser!", Scene.Text("EndMessage"));
     }
 
+    [Fact]
+    public void ZombieHuman_Gets30SurvivorsAnd70Zombies()
+    {
+        Scene.LoadZombieGame(true);
+        var game = GameController.instance;
+        Engine.Run(10.1f);
+        Assert.True(game.isZombie);
+        Assert.Equal(30, game.players.Count);
+        Assert.Equal(70, game.zombies.Count);
+    }
+
+    [Fact]
+    public void SpawnZombie_PlacesItInsideTheNextZone()
+    {
+        Scene.Load("Game");
+        Scenes.Set(ZoneController.instance, "newZonePos", new Vector3(40, 40, 0), "newZoneSize", new Vector3(0.1f, 0.1f, 1));
+        for (var i = 0; i < 10; i++)
+        {
+            GameController.instance.SpawnZombie(Vector3.zero, Quaternion.identity, 1);
+            var zombie = GameController.instance.zombies.Last();
+            Assert.True(Vector3.Distance(zombie.transform.position, new Vector3(40, 40, 0)) <= 5.001f);
+        }
+    }
+
     // The zone waits its zoneTimes entry, shrinks and moves; bots outside the next zone head in; outside hurts.
     [Fact]
     public void Zone_WaitsShrinksAndMoves_BotsHeadIn_OutsideHurts()
@@ -294,6 +318,24 @@ public class MatchTests
         Assert.Equal(h + new Vector3(60, 0, 0), bot.transform.position);
     }
 
+    [Fact]
+    public void Bot_FacesWhereItHeads_OutsideTheZoneAndInASuperMove()
+    {
+        Scene.Load("Game");
+        var game = GameController.instance;
+        ZoneController.instance.zoneDebug.transform.position = new Vector3(10, 0, 0);
+        var ai = Object.Instantiate(game.aiPlayer, new Vector3(20, 0, 0), Quaternion.identity).GetComponent<PlayerAI>();
+        ai.FixedUpdate();
+        Assert.Equal(Normalized(ai.CalcRotDir(new Vector3(-1, 0, 0))), ai.transform.eulerAngles.z, 2);
+
+        ai.GetComponent<PlayerParams>().inPseudoZone = true;
+        ai.superMove = true;
+        ai.transform.position = new Vector3(30, 0, 0);
+        Scenes.Set(ai, "movePos", new Vector3(20, -10, 0));
+        ai.FixedUpdate();
+        Assert.Equal(Normalized(ai.CalcRotDir(new Vector3(-1, -1, 0))), ai.transform.eulerAngles.z, 2);
+    }
+
     private static PlayerAI Spawn(GameObject prefab, Vector3 at)
     {
         return Object.Instantiate(prefab, at, Quaternion.identity).GetComponent<PlayerAI>();
@@ -309,6 +351,11 @@ public class MatchTests
     private static PlayerParams Params(GameObject go)
     {
         return go.GetComponent<PlayerParams>();
+    }
+
+    private static float Normalized(float angle)
+    {
+        return (angle % 360 + 360) % 360;
     }
 
     private static GameController ZombieMatch(bool zombieHuman, bool started = true)

@@ -214,6 +214,19 @@ public class MenuTests
             Quest(2).gameObject.activeSelf, Quest(2).interactable, Quest(3).gameObject.activeSelf });
     }
 
+    [Fact]
+    public void Quests_ResetOnceADayHasPassed()
+    {
+        Scene.Load("MainMenu");
+        PlayerPrefs.SetString("LastQuestsDate", DateTime.Now.AddHours(-25).ToString());
+        PlayerPrefs.SetInt("Quest2", 1);
+        PlayerPrefs.SetInt("Quest2_collect", 1);
+        Engine.Step();
+        Assert.Equal(0, PlayerPrefs.GetInt("Quest2"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Quest2_collect"));
+        Assert.True((DateTime.Now - DateTime.Parse(PlayerPrefs.GetString("LastQuestsDate"))).TotalMinutes < 1);
+    }
+
     /// <summary>Tabs; an unowned skin refused, an owned one saved, marked, worn; the ad adds 30.</summary>
     [Fact]
     public void Skins_TabsChoosingAndWornInMatch()
